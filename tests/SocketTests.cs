@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// Runs the four programs as a user does; all share port 2048, so the tests stay in this one class.
+public class SocketTests
+{
+  static Process Start(string program, string args = "")
+  {
+    var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, program + ".dll") + " " + args)
+      { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+    Process p = Process.Start(info);
+    p.StandardInput.Close();
+    return p;
+  }
+
+  static string Run(string program, string args = "")
+  {
+    Process p = Start(program, args);
+    string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+    p.WaitForExit();
+    Assert.Equal(0, p.ExitCode);
+    return output;
+  }
+
+  static Process Server(string program)
+  {
+    Process p = Start(program);
+    while (!p.StandardOutput.ReadLine().Contains("Press Ctrl+c to Quit")) { }
+    return p;
+  }
+
+  const string Stamp = @"\d\d/\d\d/\d{4} \d\d:\d\d:\d\d";
+
+  [Fact]
+  public void ClientReadsDateTimeFromTCPServer()
+  {
+    Process server = Server("TCPServer");
+    try
+    {
+      for (int i = 0; i < 2; ++i)
+      {
+        string output = Run("Client", "localhost");
+        Assert.Contains("Received 19 bytes", output);
+        Assert.Matches("Current date and time is: " + Stamp, output);
+      }
+    }
+    finally { server.Kill(); }
+  }
+
+  [Fact]
+  public void ClientQuitsPrintTwentyDateTimesFromMtServer()
+  {
+    Process server = Server("mtServer");
+    try
+    {
+      Process[] clients = { Start("ClientQuit", "localhost"), Start("ClientQuit", "localhost") };
+      foreach (Process client in clients)
+      {
+        string output = client.StandardOutput.ReadToEnd();
+        Assert.Equal(20, Regex.Matches(output, "Server date and time is: " + Stamp + "\n").Count);
+        Assert.EndsWith("Quitting\n\n  Press Return to exit\n", output);
+      }
+    }
+    finally { server.Kill(); }
+  }
+
+  [Fact]
+  public void ClientsReportMissingServerNameAndSocketError()
+  {
+    Assert.Contains("Server name needed in command line", Run("Client"));
+    Assert.Contains("A server name is needed in command line", Run("ClientQuit"));
+    string output = Run("Client", "localhost");
+    Assert.Contains("Connection refused", output);
+    Assert.Contains("Press Return to exit", output);
+  }
+}
