@@ -76,4 +76,16 @@ public class SocketTests
     Assert.Contains("Connection refused", output);
     Assert.Contains("Press Return to exit", output);
   }
+
+  [Fact]
+  public void SecondServerReportsPortInUse()
+  {
+    Process server = Server("TCPServer");
+    try
+    {
+      Assert.Contains("Another server is listening on this port.", Run("TCPServer"));
+      Assert.Contains("Another server is listening on this port.", Run("mtServer"));
+    }
+    finally { server.Kill(); }
+  }
 }

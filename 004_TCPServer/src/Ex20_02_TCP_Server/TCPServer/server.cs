@@ -38,7 +38,7 @@ namespace socketDemo
         }
       }
       catch(SocketException ex) {
-        if(ex.ErrorCode == (int)(SocketError.AddressAlreadyInUse)) {
+        if(ex.SocketErrorCode == SocketError.AddressAlreadyInUse) {
           Console.WriteLine("\n  Connection to this port failed.");
           Console.WriteLine("\n  Another server is listening on this port.\n\n");
         }

@@ -71,7 +71,7 @@ namespace socketDemo
       }
       catch (SocketException err)
       {
-        if (err.ErrorCode == 10048)
+        if (err.SocketErrorCode == SocketError.AddressAlreadyInUse)
         {
           Console.WriteLine("\n  Connection to this port failed.");
           Console.WriteLine("\n  Another server is listening on this port.\n\n");
