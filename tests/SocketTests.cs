@@ -88,4 +88,15 @@ public class SocketTests
     }
     finally { server.Kill(); }
   }
+
+  [Fact]
+  public void ClientsEndCleanlyOnUnknownServer()
+  {
+    foreach (string program in new[] { "Client", "ClientQuit" })
+    {
+      string output = Run(program, "nosuchhost.invalid");
+      Assert.Contains("Press Return to exit", output);
+      Assert.DoesNotContain("Unhandled exception", output);
+    }
+  }
 }

@@ -21,11 +21,11 @@ namespace socketDemo {
             }
             server = args[0];
 
-            if (System.Net.Dns.GetHostByName(server) == null) {
-                System.Console.WriteLine("\n  Cannot find server: {0}\n\n", server);
-                return;
-            }
             try {
+                if (System.Net.Dns.GetHostByName(server) == null) {
+                    System.Console.WriteLine("\n  Cannot find server: {0}\n\n", server);
+                    return;
+                }
                 // Connect to server
                 socket.Connect(server, 2048);
                 stream = socket.GetStream();

@@ -44,16 +44,16 @@ namespace socketDemo
       }
       server = args[0];   // extract server's name
 
-      // check that we can get server via Dns
-
-      if(System.Net.Dns.GetHostByName(server) == null)
-      {
-        Console.WriteLine("\n  Cannot find server: {0}\n\n",server);
-        return;
-      }
-
       try
       {
+        // check that we can get server via Dns
+
+        if(System.Net.Dns.GetHostByName(server) == null)
+        {
+          Console.WriteLine("\n  Cannot find server: {0}\n\n",server);
+          return;
+        }
+
         tcpClient.Connect(server, 2048);
         ns = tcpClient.GetStream();
         bytes = ns.Read(data, 0, data.Length);
