@@ -47,7 +47,7 @@ public class SocketTests
         Assert.Matches("Current date and time is: " + Stamp, output);
       }
     }
-    finally { server.Kill(); }
+    finally { server.Kill(); server.WaitForExit(); }
   }
 
   [Fact]
@@ -64,7 +64,7 @@ public class SocketTests
         Assert.EndsWith("Quitting\n\n  Press Return to exit\n", output);
       }
     }
-    finally { server.Kill(); }
+    finally { server.Kill(); server.WaitForExit(); }
   }
 
   [Fact]
@@ -86,7 +86,7 @@ public class SocketTests
       Assert.Contains("Another server is listening on this port.", Run("TCPServer"));
       Assert.Contains("Another server is listening on this port.", Run("mtServer"));
     }
-    finally { server.Kill(); }
+    finally { server.Kill(); server.WaitForExit(); }
   }
 
   [Fact]
