@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -45,6 +47,11 @@ public class SocketTests
         string output = Run("Client", "localhost");
         Assert.Contains("Received 19 bytes", output);
         Assert.Matches("Current date and time is: " + Stamp, output);
+        for (int reset = 0; reset < 10; ++reset)
+        {
+          var client = new TcpClient("localhost", 2048) { LingerState = new LingerOption(true, 0) };
+          client.Close();
+        }
       }
     }
     finally { server.Kill(); server.WaitForExit(); }
@@ -57,12 +64,20 @@ public class SocketTests
     try
     {
       Process[] clients = { Start("ClientQuit", "localhost"), Start("ClientQuit", "localhost") };
+      var raw = new TcpClient("localhost", 2048) { ReceiveTimeout = 5000 };
       foreach (Process client in clients)
       {
         string output = client.StandardOutput.ReadToEnd();
         Assert.Equal(20, Regex.Matches(output, "Server date and time is: " + Stamp + "\n").Count);
         Assert.EndsWith("Quitting\n\n  Press Return to exit\n", output);
       }
+      string text = "";
+      byte[] buffer = new byte[400];
+      int count;
+      while (!text.EndsWith("Quit") && (count = raw.Client.Receive(buffer)) > 0)
+        text += Encoding.ASCII.GetString(buffer, 0, count);
+      raw.Client.Shutdown(SocketShutdown.Send);
+      Assert.Equal(0, raw.Client.Receive(buffer));  // the server closes its end once the client has closed
     }
     finally { server.Kill(); server.WaitForExit(); }
   }

@@ -32,9 +32,15 @@ namespace socketDemo
           now = DateTime.Now;
           dateString = now.ToShortDateString()+" "+now.ToLongTimeString();
           b = ASCII.GetBytes(dateString.ToCharArray());
-          soc.Send(b,b.Length,0);
-          soc.Close();
-          Console.WriteLine("\n  Sent {0}",dateString);
+          try {
+            soc.Send(b,b.Length,0);
+            soc.Close();
+            Console.WriteLine("\n  Sent {0}",dateString);
+          }
+          catch(SocketException ex) {
+            soc.Close();
+            Console.WriteLine("\n  {0}",ex.Message);
+          }
         }
       }
       catch(SocketException ex) {

@@ -29,7 +29,7 @@ namespace socketDemo
         String stopStr = "Quit";
         System.Byte[] sendByte = Encoding.ASCII.GetBytes(stopStr.ToCharArray());
         _sock.Send(sendByte, sendByte.Length, SocketFlags.None);
-        while (_sock.Connected)
+        while (!_sock.Poll(0, SelectMode.SelectRead))
         {
           System.Threading.Thread.Sleep(100);
         }
