@@ -33,7 +33,7 @@ namespace socketDemo
           dateString = now.ToShortDateString()+" "+now.ToLongTimeString();
           b = ASCII.GetBytes(dateString.ToCharArray());
           try {
-            soc.Send(b,b.Length,0);
+            soc.Send(b,b.Length,SocketFlags.None);
             soc.Close();
             Console.WriteLine("\n  Sent {0}",dateString);
           }
