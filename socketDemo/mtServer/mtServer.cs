@@ -48,7 +48,6 @@ namespace socketDemo
     {
       Console.Write("\n  Demonstrating Multi-Threaded TCPServer Operation ");
       Console.Write("\n ==================================================\n");
-      Encoding ascii = Encoding.ASCII;
       System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
       int port = 2048;
